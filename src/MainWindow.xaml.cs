@@ -1,0 +1,704 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Imaging;
+using System.Windows.Media.Animation;
+using System.Windows.Shapes;
+using System.IO.Ports;
+using System.Windows.Resources;
+using System.Data;
+using System.Net.Sockets;
+using System.Net.NetworkInformation;
+using Microsoft.Expression.Drawing.Core;
+using System.Windows.Threading;
+using GMap.NET;
+using GMap.NET.MapProviders;
+using GMap.NET.WindowsPresentation;
+using PelveNex.ArtificialHorizon;
+using Touchless.Vision;
+using Touchless.Vision.Camera;
+using Keypad.Drivers;
+using Microsoft.Win32;
+
+namespace PelveNex
+{
+    /// <summary>
+    /// Interaktionslogik für MainWindow.xaml
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+
+        #region "declarations and classes"
+        /// <summary>
+        /// create a copter map marker
+        /// </summary>
+        GMapMarker copter;
+        /// <summary>
+        /// home map marker
+        /// </summary>
+        GMapMarker home;
+
+        /// <summary>
+        /// point for straight distance calculation current position
+        /// </summary>
+        PointLatLng start;
+        /// <summary>
+        /// point for straight distance calculation target
+        /// </summary>
+        PointLatLng end;
+        /// <summary>
+        /// target home position
+        /// </summary>
+        PointLatLng pHome;
+        /// <summary>
+        /// to show route on map wp
+        /// </summary>
+        GMapRoute mRouteWP;
+        /// <summary>
+        /// to visualize the active wp
+        /// </summary>
+        GMapMarker wpActiveMarker;
+
+        /// <summary> 
+        /// Signal animations
+        /// </summary>        
+        private System.Windows.Media.Animation.Storyboard stbSatFixLostAnim;
+        
+        /// <summary>
+        /// Storyboard for the magnetic field warning. Like the other signal animations it is a
+        /// field, so it stays null until it is assigned; a null check belongs before any Begin or
+        /// Stop call.
+        /// </summary>
+        private System.Windows.Media.Animation.Storyboard stbMagneticFieldAnim;
+        
+        /// <summary>
+        /// Storyboard for the BL-Ctrl temperature warning, used with sliderThresholdBLCtrlTempWarn
+        /// and checkBoxBLCtrlTempVoice.
+        /// </summary>
+        private System.Windows.Media.Animation.Storyboard stbBLCTRLTempAnim;
+        
+        /// <summary>
+        /// Storyboard for the RC signal level warning, used with checkBoxRClevel.
+        /// </summary>
+        private System.Windows.Media.Animation.Storyboard stbRCLevelAnim;
+        
+        /// <summary>
+        /// Storyboard for the critical voltage warning. Its threshold slider is separate from the
+        /// warning-level slider, sliderThresholdVoltageWarn.
+        /// </summary>
+        private System.Windows.Media.Animation.Storyboard stbVoltageCritAnim;
+        
+        /// <summary>
+        /// Storyboard for the distance warning, used with sliderThresholdDistanceWarn and
+        /// checkBoxThresholdDistanceVoice.
+        /// </summary>
+        private System.Windows.Media.Animation.Storyboard stbDistanceWarnAnim;
+
+        #endregion
+
+        #region "definitions"
+
+        /// <summary>
+        /// Current row for the GPX track log. It is null until a row is assigned, so writers must
+        /// not dereference it before then.
+        /// </summary>
+        DataRow gpxRow;
+        /// <summary>
+        /// Backing field for the camera image. A BitmapSource that is not frozen can only be used
+        /// on the thread that created it.
+        /// </summary>
+        private BitmapSource _camImageSource;
+        /// <summary>
+        /// Storyboard that marks the camera as active. It is paired with _bCamAnim.
+        /// </summary>
+        private System.Windows.Media.Animation.Storyboard stbCamActiveAnim;
+        /// <summary>
+        /// Flag that tracks whether stbCamActiveAnim is running. It starts false, so the first
+        /// start request is not skipped as already running.
+        /// </summary>
+        private bool _bCamAnim = false;
+        /// <summary>
+        /// Position for adding a waypoint. It starts at (0,0), which is also a valid point, so
+        /// (0,0) cannot be used to mean "not set".
+        /// </summary>
+        private Point pWPAdd = new Point(0, 0);
+        /// <summary>
+        /// Camera frame source from Touchless.Vision. It is null while no camera is selected or
+        /// started.
+        /// </summary>
+        private CameraFrameSource _frameSource;
+        /// <summary>
+        /// Offset that starts at (0,0), meaning no offset is applied until it is assigned.
+        /// </summary>
+        private Point pOffset = new Point(0, 0);
+        /// <summary>
+        /// Last recorded mouse position. It is a value type, so it reads as (0,0) before the first
+        /// assignment rather than null.
+        /// </summary>
+        private Point mouse_pos;
+        /// <summary>
+        /// Zoom counter that starts at 0. Any scaling computed from it should treat 0 as the
+        /// starting level.
+        /// </summary>
+        private int iZoom = 0;
+        /// <summary>
+        /// Waypoint offset. It has no initializer, so it defaults to (0,0).
+        /// </summary>
+        private Point pWPOffset;
+        #endregion
+
+        #region "named controls"
+        /// <summary>
+        /// References to named elements of the window. A field holds null until it is set to the
+        /// element, so handlers that can run during loading need a null check.
+        /// </summary>
+        internal Grid GridGMapControl;
+        /// <summary>
+        /// GMap.NET map control that the copter and home markers, the waypoint route and the active
+        /// waypoint marker are placed on.
+        /// </summary>
+        internal GMapControl MainMap;
+        /// <summary>
+        /// Target element for the camera image, fed through _camImageSource.
+        /// </summary>
+        internal Image _camImage;
+        internal Grid GridTop;
+        /// <summary>
+        /// Top-bar battery indicator group. Its visibility is paired with chkBoxTopBarShowVoltage.
+        /// </summary>
+        internal Rectangle rectTopVoltage;
+        internal ProgressBar pbTopVoltage;
+        internal TextBox tbTopVoltage;
+        internal TextBox tbTopCapacity;
+        internal Image imageFlightTime_Copy;
+        internal TextBox tbTopCurrent;
+        internal Image imageFlightTime_Copy4;
+        internal TextBox tbTopFTime;
+        internal Image imageFlightTime;
+        internal TextBox tbTopDistanceHP;
+        internal Image imageHome;
+        internal Button btnTopHome;
+        internal TextBox tbTopHeight;
+        internal Image imageFlightTime_Copy2;
+        internal TextBox tbTopSpeed;
+        internal Image imageFlightTime_Copy3;
+        internal TextBox tbTopEarthMag;
+        internal Image imageEarthMag;
+        internal TextBox tbTopSats;
+        internal Image imageSat;
+        internal TextBox tbTopRC;
+        internal Image imageRC;
+        internal Image imageWiFi;
+        internal Image imageConn;
+        internal Button btnTopConnect;
+        internal Image imageFullscreen;
+        internal Grid GridLog;
+        internal RichTextBox rtfError;
+        internal RichTextBox rtfTerminal;
+        internal Grid GridSideBar;
+        internal Label labelData;
+        internal Label labelSettings;
+        internal Label labelLog;
+        internal Label labelWaypoints;
+        internal Grid GridData;
+        internal TabControl tabControl;
+        internal TextBlock tbVolt;
+        internal TextBlock tbCur;
+        internal Label label6_Copy;
+        internal TextBox tbCtrl;
+        internal Label label6_Copy3;
+        internal Label label6_Copy4;
+        internal TextBlock tbCapacity;
+        internal Label label6_Copy5;
+        internal TextBlock tbFTime;
+        internal TextBlock tbRCQ;
+        internal Label label6_Copy6;
+        internal Label label6_Copy7;
+        internal TextBlock tbMagF;
+        internal Label label6_Copy8;
+        internal TextBlock tbSats;
+        internal TextBlock tbSpeed;
+        internal Label label6_Copy9;
+        internal Label label6_Copy10;
+        internal TextBlock tbAlt;
+        internal Label label6_Copy11;
+        internal TextBlock tbHeading;
+        internal Label label6_Copy12;
+        internal TextBlock tbPitch;
+        internal Label label6_Copy13;
+        internal TextBlock tbRoll;
+        internal Label label6_Copy14;
+        internal TextBlock tbHP;
+        internal Label label6_Copy15;
+        internal TextBlock tbHP1;
+        internal Label label6_Copy16;
+        internal TextBlock tbWP;
+        internal Label label6_Copy17;
+        internal TextBlock tbWPCount;
+        internal Label label6_Copy19;
+        internal TextBlock tbWPIndex;
+        internal Label label6_Copy20;
+        internal Label label6;
+        internal TextBox tbCrc;
+        internal Label label6_Copy1;
+        internal TextBox tbSPI;
+        internal Label label6_Copy2;
+        internal TextBox tbI2C;
+        internal Label label6_Copy18;
+        internal TextBox tbNCErr;
+        internal TextBlock tbNCGrSpeed;
+        internal Label label6_Copy21;
+        internal TextBlock tbHeadingCompass;
+        internal Label label6_Copy22;
+        internal TextBlock tbLiPoCells;
+        internal Label label6_Copy23;
+        internal TextBlock tbWPMaxRange;
+        internal Label label6_Copy24;
+        internal TextBlock tbCamCtrl;
+        internal Label label6_Copy30;
+        internal Label FlightCtrlGroup1Flag1;
+        internal Label FlightCtrlGroup1Flag2;
+        internal Label FlightCtrlGroup1Flag3;
+        internal Label FlightCtrlGroup1Flag4;
+        internal Label FlightCtrlGroup1Flag5;
+        internal Label FlightCtrlGroup1Flag6;
+        internal Label FlightCtrlGroup2Flag1;
+        internal Label FlightCtrlGroup2Flag2;
+        internal Label FlightCtrlGroup2Flag3;
+        internal Label FlightCtrlGroup2Flag4;
+        internal Label FlightCtrlGroup2Flag5;
+        internal Label FlightCtrlGroup2Flag7;
+        internal Label FlightCtrlGroup2Flag8;
+        internal Label NavCtrlGroup1Flag2;
+        internal Label NavCtrlGroup1Flag3;
+        internal Label NavCtrlGroup1Flag4;
+        internal Label NavCtrlGroup1Flag5;
+        internal Label NavCtrlGroup1Flag6;
+        internal Label NavCtrlGroup1Flag7;
+        internal Label NavCtrlGroup1Flag8;
+        internal Label FlightCtrlGroup2Flag6;
+        /// <summary>
+        /// First of three serial channel groups. Each group has a scale slider, buttons for the
+        /// fixed values 0, 127 and 254, and three entries for preset values. Keep the three groups
+        /// in step when changing one.
+        /// </summary>
+        internal GroupBox groupBox3;
+        internal TextBox textBoxSerial1;
+        internal Label labelSerChan1;
+        internal Slider SerChan1ScaleSlider;
+        internal Button btnSer1_0;
+        internal Button btnSer1_127;
+        internal Button btnSer1_254;
+        internal TextBox textBoxSerial1_val1;
+        internal TextBox textBoxSerial1_val2;
+        internal TextBox textBoxSerial1_val3;
+        internal Button btnSer1_val1;
+        internal Button btnSer1_val2;
+        internal Button btnSer1_val3;
+        internal GroupBox groupBoxSerchan2;
+        internal TextBox textBoxSerial2;
+        internal Label labelSerChan2;
+        internal Slider SerChan2ScaleSlider;
+        internal Button btnSer2_0;
+        internal Button btnSer2_127;
+        internal Button btnSer2_254;
+        internal TextBox textBoxSerial2_val1;
+        internal TextBox textBoxSerial2_val2;
+        internal TextBox textBoxSerial2_val3;
+        internal Button btnSer2_val1;
+        internal Button btnSer2_val2;
+        internal Button btnSer2_val3;
+        internal GroupBox groupBoxSerchan3;
+        internal TextBox textBoxSerial3;
+        internal Label labelSerChan3;
+        internal Slider SerChan3ScaleSlider;
+        internal Button btnSer3_0;
+        internal Button btnSer3_127;
+        internal Button btnSer3_254;
+        internal TextBox textBoxSerial3_val1;
+        internal TextBox textBoxSerial3_val2;
+        internal TextBox textBoxSerial3_val3;
+        internal Button btnSer3_val1;
+        internal Button btnSer3_val2;
+        internal Button btnSer3_val3;
+        internal TextBlock tbDataLicenseUser;
+        internal TextBlock tbDataLicenseMail;
+        internal Label label6_Copy25;
+        internal Label label6_Copy26;
+        internal TextBlock tbDataLicenseFeature;
+        internal Label label6_Copy27;
+        internal TextBlock tbDataLicenseExpire;
+        internal TextBlock tbDataLicenseLicense;
+        internal Label label6_Copy28;
+        internal Label label6_Copy29;
+        internal Grid GridSettings;
+        internal TabControl tabControlSettings;
+        internal Grid TabGridGeneral;
+        /// <summary>
+        /// Serial port control on the general settings tab.
+        /// </summary>
+        internal SerialPortCtrl serialPortCtrl;
+        internal GroupBox groupBox;
+        internal Label label;
+        internal Label label_Copy;
+        internal Label label_Copy1;
+        internal Label label_Copy2;
+        /// <summary>
+        /// Timing selectors for the debug, navigation, BL and OSD requests. Each selector is paired
+        /// with an "auto" checkbox in the same order: debug, navigation, BL, OSD.
+        /// </summary>
+        internal ComboBox cBoxTimingsDebug;
+        internal ComboBox cBoxTimingsNav;
+        internal ComboBox cBoxTimingsBl;
+        internal ComboBox cBoxTimingsOSD;
+        internal CheckBox chkbAutoDbg;
+        internal CheckBox chkbAutoNav;
+        internal CheckBox chkbAutoBL;
+        internal CheckBox chkbAutoOSD;
+        internal Label label_Copy3;
+        /// <summary>
+        /// Number of LiPo cells. It is paired with chkbAutoLiPoDetect, which is the automatic
+        /// alternative.
+        /// </summary>
+        internal ComboBox cBoxLiPoCells;
+        internal CheckBox chkbAutoLiPoDetect;
+        internal Label label_Copy4;
+        internal Label label_Copy5;
+        internal ComboBox cBoxMotors;
+        internal Label label_Copy13;
+        internal TextBox tbSettingsCapa;
+        internal Button buttonSwitchNC;
+        internal ComboBox cbLang;
+        internal GroupBox groupBox2;
+        /// <summary>
+        /// Critical voltage threshold. It sits alongside sliderThresholdVoltageWarn, so a change to
+        /// one level should be checked against the other.
+        /// </summary>
+        internal Slider sliderThresholdVoltageCrit;
+        internal Label labelThresholdVoltageCrit;
+        internal Label labelThresholdVoltageCrit_Copy;
+        internal Slider sliderThresholdVoltageWarn;
+        internal Label labelThresholdVoltageWarn;
+        internal Label labelThresholdVoltageCrit_Copy2;
+        internal GroupBox groupBox2_Copy1;
+        /// <summary>
+        /// Voice alert switches, one per warning type, with the voice language chosen in
+        /// comboBoxVoiceLanguage.
+        /// </summary>
+        internal CheckBox checkBoxSatfixLost;
+        internal CheckBox checkBoxMagneticField;
+        internal CheckBox checkBoxRClevel;
+        internal CheckBox checkBoxThresholdDistanceVoice;
+        internal CheckBox checkBoxThresholdVoltageVoice;
+        internal CheckBox checkBoxBLCtrlTempVoice;
+        internal ComboBox comboBoxVoiceLanguage;
+        internal GroupBox grpBox;
+        internal Slider sliderThresholdDistanceWarn;
+        internal Label labelThresholdDistanceWarn;
+        internal GroupBox grpBox_Copy;
+        internal Slider sliderThresholdBLCtrlTempWarn;
+        internal Label labelThresholdBLCtrlTempWarn;
+        internal Image image1;
+        internal TextBlock textBlock;
+        /// <summary>
+        /// Colour selectors for map elements: failsafe, waypoint, POI, copter, route, landing,
+        /// copter heading and waypoint max range.
+        /// </summary>
+        internal ComboBox comboBoxFSColor;
+        internal Label label4_Copy3;
+        internal ComboBox comboBoxWPColor;
+        internal Label label4_Copy1;
+        internal ComboBox comboBoxPOIColor;
+        internal Label label4_Copy2;
+        internal ComboBox comboBoxCopterColor;
+        internal Label label4_Copy4;
+        internal ComboBox comboBoxRouteColor;
+        internal Label label4_Copy10;
+        internal ComboBox comboBoxLandingColor;
+        internal Label label4_Copy31;
+        internal ComboBox comboBoxCopterHeadingColor;
+        internal Label label4_Copy33;
+        internal ComboBox comboBoxWPMaxRangeColor;
+        internal Label label4_Copy39;
+        internal Label lblCopterZoomVal;
+        /// <summary>
+        /// Zoom sliders for the copter, waypoint and home markers. Each slider has its own value
+        /// label.
+        /// </summary>
+        internal Slider SliderCopterZoom;
+        internal Label lblWPZoomVal;
+        internal Slider SliderWPZoom;
+        internal Label lblHPZoom;
+        internal Slider SliderHPZoom;
+        internal Grid TabGridStyle;
+        internal Label label_Copy6;
+        internal Label labelUIScale;
+        /// <summary>
+        /// UI scale sliders for the main view, top bar, motors, OSD, log and horizon.
+        /// buttonUIScaleReset sits with them.
+        /// </summary>
+        internal Slider UIScaleSlider;
+        internal Slider UIScaleTopSlider;
+        internal Label label_Copy8;
+        internal Label labelTopBarScale;
+        internal Slider UIScaleMotorsSlider;
+        internal Label label_Copy9;
+        internal Label labelMotorsScale;
+        internal Slider UIScaleOSDSlider;
+        internal Label label_Copy10;
+        internal Label labelOSDScale;
+        internal Slider UIScaleLOGSlider;
+        internal Label label_Copy11;
+        internal Label labelLOGScale;
+        internal Slider UIScaleHorizonSlider;
+        internal Label label_Copy12;
+        internal Label labelHorizonScale;
+        internal Button buttonUIScaleReset;
+        internal GroupBox groupBox1;
+        /// <summary>
+        /// Top-bar visibility checkboxes, one for each top-bar value shown above.
+        /// </summary>
+        internal CheckBox chkBoxTopBarShowVoltage;
+        internal CheckBox chkBoxTopBarShowCapacity;
+        internal CheckBox chkBoxTopBarShowCurrent;
+        internal CheckBox chkBoxTopBarShowFlightTime;
+        internal CheckBox chkBoxTopBarShowDistanceHP;
+        internal CheckBox chkBoxTopBarShowHeight;
+        internal CheckBox chkBoxTopBarShowSpeed;
+        internal CheckBox chkBoxTopBarShowMF;
+        internal CheckBox chkBoxTopBarShowSatellites;
+        internal CheckBox chkBoxTopBarShowRC;
+        internal CheckBox chkBoxShowHorizon;
+        internal CheckBox chkBoxSaveFullScreenState;
+        internal CheckBox chkBoxSaveNormalState;
+        internal Grid GridMapData;
+        /// <summary>
+        /// Map settings: following the copter, setting the home position automatically, geocoding
+        /// and a manual latitude and longitude entry.
+        /// </summary>
+        internal CheckBox checkBoxFollowCopter;
+        internal CheckBox checkBoxAutoSetHP;
+        internal TextBox textBoxGeo;
+        internal Button buttonGeoCoding;
+        internal Button buttonReloadMap;
+        internal TextBox textBoxLat;
+        internal TextBox textBoxLng;
+        internal Button buttonGeoLoc;
+        internal Label label2;
+        internal Label label3;
+        internal ComboBox comboBoxMapType;
+        internal Label label1;
+        internal ComboBox comboBoxMode;
+        internal Label label5;
+        internal Button buttonPrefetch;
+        internal Label label1_Copy;
+        internal TextBox textBoxLat_currentPos;
+        internal TextBox textBoxLng_currentPos;
+        internal Label label2_Copy;
+        internal Label label3_Copy;
+        internal Label label1_Copy1;
+        /// <summary>
+        /// Map zoom slider with its value shown in labelZoom.
+        /// </summary>
+        internal Slider sliderMapZoom;
+        internal Label label2_Copy1;
+        internal Label labelZoom;
+        internal Button btnSetHP;
+        internal Button btnClearHP;
+        internal Button btnGotoHP;
+        /// <summary>
+        /// GPX logging switch. It relates to gpxRow and the tbSideBarGPXLog status box.
+        /// </summary>
+        internal CheckBox checkBoxGPXLog;
+        internal Button btnLoadGPXLog;
+        internal Label label4_Copy8;
+        internal Button btnClearRoute;
+        internal Label label2_Copy2;
+        /// <summary>
+        /// Artificial horizon view. Its visibility option is chkBoxShowHorizon.
+        /// </summary>
+        internal ArtificialHorizon.ArtificialHorizon HorizonView;
+        internal Grid GridMotors;
+        /// <summary>
+        /// Motor data grid.
+        /// </summary>
+        internal DataGrid dgvMotors1;
+        internal Grid GridOSD;
+        /// <summary>
+        /// OSD text view with page navigation and enter and leave buttons.
+        /// </summary>
+        internal RichTextBox rtfOSD;
+        internal ComboBox cbOSD;
+        internal Button btnOSDBackward;
+        internal Button btnOSDForward;
+        internal Label label_Copy7;
+        internal Button btnOSDEnter;
+        internal Button btnOSDLeave;
+        internal Label lblSimu;
+        internal Grid GridWP;
+        internal Label label4;
+        internal Label lblWPCount;
+        internal Label label4_Copy;
+        internal Label lblWPIndex;
+        internal Button btnGetWPList;
+        internal Button btnSendWPList;
+        internal Button btnLoadWPLFile;
+        internal Label label4_Copy5;
+        internal Label label4_Copy6;
+        internal Label label4_Copy7;
+        internal Button btnClearWPList;
+        internal Label label4_Copy11;
+        internal Button btnClearCopterList;
+        internal Label label4_Copy12;
+        internal Button btnSaveWPLFile;
+        internal Label label4_Copy13;
+        /// <summary>
+        /// Waypoint list. Its route display relates to mRouteWP through checkBoxShowWPRoute.
+        /// </summary>
+        internal DataGrid WaypointGrid;
+        internal DataGridTextColumn dataGridTextColumn;
+        internal CheckBox checkBoxShowWPRoute;
+        internal Label label4_Copy9;
+        internal Label lblWPRouteDistance;
+        internal Label label4_Copy14;
+        internal Label lblWPCountNC;
+        internal Label label4_Copy15;
+        internal Label lblWPIndexNC;
+        /// <summary>
+        /// Indicator for waypoint route simulation, next to its start button.
+        /// </summary>
+        internal Rectangle rectSimulate;
+        internal Button btnWPSimulateStart;
+        internal Label label4_Copy32;
+        internal Label label4_Copy35;
+        internal Label lblWPRouteDistanceWP;
+        internal Label label4_Copy36;
+        internal Label lblWPHoldTime;
+        internal CheckBox checkBoxShowWPStatus;
+        internal CheckBox checkBoxShowWPMaxRange;
+        internal CheckBox checkBoxAutoShowWPEdit;
+        internal Rectangle rectWPGrid;
+        internal Grid GridSideBarR;
+        internal Rectangle rectMotorTempWarn;
+        internal Label labelMotordata;
+        internal Label labelOSD;
+        internal TextBox tbSideBarStatusMotors;
+        internal TextBox tbSideBarStatusPH;
+        internal TextBox tbSideBarStatusCF;
+        internal TextBox tbSideBarStatusAC;
+        internal TextBox tbSideBarStatusEmergencyLanding;
+        internal TextBox tbSideBarGPXLog;
+        internal Label labelWPEdit;
+        internal Label labelCamera;
+        internal Label labelCam_pic;
+        /// <summary>
+        /// Status overlay for the active waypoint: index, count, distance, hold time and height.
+        /// </summary>
+        internal Grid WPStatus;
+        internal Label label4_Copy38;
+        internal Label label4_Copy37;
+        internal Label lblWPStatusIndexNC;
+        internal Label lblWPStatusCountNC;
+        internal TextBox tbWPStatusDistanceWP;
+        internal TextBox tbWPStatusHoldTime;
+        internal Image imageFlightTime1;
+        internal TextBox tbWPStatusHeight;
+        internal Image imageFlightTime_Copy1;
+        /// <summary>
+        /// Waypoint editor. Each property has a slider, and heading, speed, climb rate and camera
+        /// angle also have a mode combo box beside the slider.
+        /// </summary>
+        internal Grid GridWPEdit;
+        internal Label lblWPEditAlt;
+        internal Slider SliderAlt;
+        internal Label label4_Copy41;
+        internal Label lblWPEditHeading;
+        internal Slider SliderHeading;
+        internal Label label4_Copy42;
+        internal ComboBox cbWPEditHeading;
+        internal Label lblWPEditSpeed;
+        internal Slider SliderSpeed;
+        internal Label label4_Copy43;
+        internal ComboBox cbWPEditSpeed;
+        internal Label lblWPEditClimbrate;
+        internal Slider SliderClimbrate;
+        internal Label label4_Copy44;
+        internal ComboBox cbWPEditClimbrate;
+        internal Label lblWPEditRadius;
+        internal Slider SliderRadius;
+        internal Label label4_Copy45;
+        internal Label lblWPEditHoldtime;
+        internal Slider SliderHoldTime;
+        internal Label label4_Copy46;
+        internal Label lblWPEditAutoTrigger;
+        internal Slider SliderAutoTrigger;
+        internal Label label4_Copy47;
+        internal Label lblWPEditCamAngle;
+        internal Slider SliderCamAngle;
+        internal Label label4_Copy48;
+        internal ComboBox cbWPEditCamAngle;
+        internal Label lblWPEditOut1;
+        internal Slider SliderOut1;
+        internal Label label4_Copy49;
+        internal ComboBox cbWPEditType;
+        internal Label label4a;
+        internal Label label4b;
+        internal TextBox tbWPEditPrefix;
+        internal Button btnEditWPSave;
+        internal Label label4_Copy27;
+        internal Button btnEditWPAdd;
+        internal Image image;
+        internal Label label4_Copy30;
+        internal Button btnEditWPDel;
+        internal Label label4_Copy40;
+        internal Label lblWPEditIndex;
+        internal Button btnWPEditmoveUp;
+        internal Button btnWPEditmoveDown;
+        internal Button btnSendActiveWP_Copy1;
+        internal Label label4_Copy29;
+        internal Button btnEditWPSendToCopter;
+        internal Label label4_Copy34;
+        internal Label label4_Copy16;
+        /// <summary>
+        /// Manual latitude and longitude entry for the edited waypoint. btnWPEditAddCurrentPos and
+        /// the two "use copter" checkboxes use the copter's values instead.
+        /// </summary>
+        internal TextBox tbWPEditLat;
+        internal Label label4_Copy17;
+        internal TextBox tbWPEditLon;
+        internal Button btnWPEditAddCurrentPos;
+        internal Label label4_Copy28;
+        internal CheckBox checkBoxWPAddUseCopterHeight;
+        internal CheckBox checkBoxWPAddUseCopterHeading;
+        internal Button btnSaveDefault;
+        internal Label label7;
+        /// <summary>
+        /// Camera panel: start, stop, settings, device list with refresh, stretch modes and zoom.
+        /// </summary>
+        internal Grid GridCam;
+        internal Rectangle rectCamStart;
+        internal Button btnCamStart;
+        internal Button btnCamStop;
+        internal Button btnCamSettings;
+        internal ComboBox comboBoxCameras;
+        internal Button btnCamListRefresh;
+        internal Button btnCamPicStretchNone;
+        internal Button btnCamPicStretchFill;
+        internal Button btnCamPicStretchUniform;
+        internal Button btnCamPicStretchUFill;
+        internal Label lblCamZoomVal;
+        internal Slider SliderCamZoom;
+        internal Button btnCamResetZoom;
+        /// <summary>
+        /// Context canvas for adding a point of type waypoint, landing, failsafe or POI.
+        /// </summary>
+        internal Canvas canvasAddPoint;
+        internal Button btnCmAddWP;
+        internal Button btnCmAddLanding;
+        internal Button btnCmAddFailsave;
+        internal Button btnCmAddPOI;
+        internal Label labelSwitchToNavi;
+        #endregion
+
+    }
+}
