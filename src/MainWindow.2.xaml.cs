@@ -22,7 +22,6 @@ using GMap.NET.WindowsPresentation;
 using Touchless.Vision.Camera;
 
 using PelveNex.GMapCustomMarkers;
-using PelveNex.KeypadExtension;
 #endregion
 
 namespace PelveNex
@@ -156,7 +155,7 @@ namespace PelveNex
                             // instance.
                             if ((m.Shape != null) && (m.Shape.GetType() == typeof(CustomMarkerWP) || m.Shape.GetType() == typeof(CustomMarkerWPActive)))
                             {
-                                ((CustomMarkerWP)(m.Shape)).RenderTransform = tGrp;
+                                m.Shape.RenderTransform = tGrp;
                             }
                         }
                     }));
@@ -189,6 +188,82 @@ namespace PelveNex
         private void SliderHomeZoom_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             if ((home != null) && (MainMap.Markers.Contains(home))) _setMapItemsSize("Home", SliderHPZoom.Value);
+        }
+
+        /// <summary>
+        /// Puts the active waypoint marker on waypoint i.
+        /// </summary>
+        private void _setActiveWP(int i)
+        {
+            this.Dispatcher.Invoke(() =>
+            {
+                if (wpActiveMarker == null)
+                {
+                    wpActiveMarker = new GMapMarker(wpList[i].Position);
+                    wpActiveMarker.Shape = new CustomMarkerWPActive(this, wpActiveMarker, "", 0);
+                    wpActiveMarker.Offset = new Point(-11.5, -11.5);
+                }
+                wpActiveMarker.Position = wpList[i].Position;
+                if (!MainMap.Markers.Contains(wpActiveMarker)) MainMap.Markers.Add(wpActiveMarker);
+                _setMapItemsSize("WP", SliderWPZoom.Value);
+            });
+        }
+
+        /// <summary>
+        /// Sets the home position to the copter's position; dragging the home marker moves it.
+        /// </summary>
+        private void _setHomePos()
+        {
+            if (home != null) MainMap.Markers.Remove(home);
+            pHome = copter.Position;
+            home = new GMapMarker(pHome);
+            CustomMarker homeShape = new CustomMarker(this, home, "H", 0);
+            homeShape.mouseCaptured += (isCaptured) => _WPisMouseCaptured = isCaptured;
+            homeShape.newPosition += (m) =>
+            {
+                pHome = home.Position;
+                if (cWPBound != null && cWPBound.Tag != null) ((GMapMarker)cWPBound.Tag).Position = pHome;
+            };
+            home.Shape = homeShape;
+            home.Offset = new Point(-16.5, -16.5);
+            MainMap.Markers.Add(home);
+            _setMapItemsSize("Home", SliderHPZoom.Value);
+            if (checkBoxShowWPMaxRange.IsChecked == true && dWPMaxRange > 0)
+            {
+                if (cWPBound != null && cWPBound.Tag != null) MainMap.Markers.Remove(cWPBound.Tag as GMapMarker);
+                createCircle(pHome, dWPMaxRange);
+            }
+        }
+
+        /// <summary>
+        /// Adds a ring of the given radius in metres around center; cWPBound keeps its marker in Tag.
+        /// </summary>
+        private void createCircle(PointLatLng center, double radius)
+        {
+            GMapMarker m = new GMapMarker(center);
+            cWPBound = new CustomMarker(this, m, "", 4);
+            cWPBound.IsHitTestVisible = false;
+            cWPBound.Tag = m;
+            cWPBound.setColor(_colors[comboBoxWPMaxRangeColor.SelectedIndex]);
+            m.Shape = cWPBound;
+            MainMap.Markers.Add(m);
+            UpdateCircle(cWPBound, radius);
+        }
+
+        private void UpdateCircle(CustomMarker c)
+        {
+            UpdateCircle(c, dWPMaxRange);
+        }
+
+        /// <summary>
+        /// Sizes the ring to the radius in pixels at the map's zoom and centres it on its point.
+        /// </summary>
+        private void UpdateCircle(CustomMarker c, double radius)
+        {
+            GMapMarker m = (GMapMarker)c.Tag;
+            double r = radius / GMapProviders.EmptyProvider.Projection.GetGroundResolution(MainMap.Zoom, m.Position.Lat);
+            c.Width = c.Height = 2 * r;
+            m.Offset = new Point(-r, -r);
         }
         #endregion
 

@@ -371,7 +371,7 @@ namespace PelveNex
                                         // wpOffset maps a waypoint index to its grid row.
                                         // ScrollIntoView comes first so the row container exists
                                         // before ContainerFromIndex is called.
-                                        WaypointGrid.ScrollIntoView(wpOffset[_wpIndex]);
+                                        WaypointGrid.ScrollIntoView(WaypointGrid.Items[wpOffset[_wpIndex]]);
                                         dgr = (DataGridRow)WaypointGrid.ItemContainerGenerator.ContainerFromIndex(wpOffset[_wpIndex]);
                                         dgr.Background = new SolidColorBrush(Colors.Transparent);
                                         dgr.BorderBrush = new SolidColorBrush(Colors.Transparent);
@@ -380,7 +380,7 @@ namespace PelveNex
 
                                     _wpIndex = data[13] - 1;
 
-                                    WaypointGrid.ScrollIntoView(wpOffset[_wpIndex]);
+                                    WaypointGrid.ScrollIntoView(WaypointGrid.Items[wpOffset[_wpIndex]]);
                                     dgr = (DataGridRow)WaypointGrid.ItemContainerGenerator.ContainerFromIndex(wpOffset[_wpIndex]);
                                     dgr.Background = new SolidColorBrush(Color.FromArgb(80, 0, 255, 100));
                                     dgr.BorderBrush = new SolidColorBrush(Colors.SpringGreen);
@@ -409,7 +409,7 @@ namespace PelveNex
                                         // wpList. The index is then reset to -1.
                                         if (_wpIndex > -1 && data[13] == 0 && wpList.Count > (_wpIndex))
                                         {
-                                            WaypointGrid.ScrollIntoView(wpOffset[_wpIndex]);
+                                            WaypointGrid.ScrollIntoView(WaypointGrid.Items[wpOffset[_wpIndex]]);
                                             DataGridRow dgr = (DataGridRow)WaypointGrid.ItemContainerGenerator.ContainerFromIndex(wpOffset[_wpIndex]);
                                             dgr.Background = new SolidColorBrush(Colors.Transparent);
                                             dgr.BorderBrush = new SolidColorBrush(Colors.Transparent);
@@ -516,6 +516,268 @@ namespace PelveNex
                 // Bit 0x02 of the second status word is taken as airborne.
                 _bAirborne = (OSDSTATUSFLAGS2 & 0x02) == 0x02;
             }
+        }
+
+        /// <summary>
+        /// The warning pattern of _processNCDataV2: 20 bad readings in a row start the storyboard
+        /// and play the voice file once; a good reading stops the storyboard and re-arms both.
+        /// </summary>
+        private void _warning(bool bad, ref int jitter, ref bool animActive, ref bool voiceActive, Storyboard stb, bool voicePlay, string voice)
+        {
+            if (!bad)
+            {
+                jitter = 0;
+                voiceActive = false;
+                if (stb != null && animActive)
+                {
+                    this.Dispatcher.Invoke(() => stb.Stop());
+                    animActive = false;
+                }
+            }
+            else
+            {
+                if (jitter < 20) jitter++;
+                if (jitter == 20)
+                {
+                    if (stb != null && !animActive)
+                    {
+                        this.Dispatcher.Invoke(() => stb.Begin());
+                        animActive = true;
+                    }
+                    if (voicePlay && !voiceActive)
+                    {
+                        voiceActive = true;
+                        ThreadPool.QueueUserWorkItem(_mediaPlayer, "Voice\\" + _voiceLanguage[_iVoiceIndex] + "\\" + voice + ".mp3");
+                    }
+                    jitter++;
+                }
+            }
+        }
+
+        private void _processDebugVals(byte ctrl, byte[] data)
+        {
+            // Analog value k is a little-endian s16 at 2 + 2k; values 11 to 13, 30 and 31 only
+            // come from the NC.
+            Func<int, short> val = k => BitConverter.ToInt16(data, 2 + 2 * k);
+            double volt = val(9) / 10.0;
+            this.Dispatcher.Invoke(() =>
+            {
+                tbPitch.Text = (val(0) / 10.0).ToString("0.0 °");
+                HorizonView.Pitch = val(0) / 10.0;
+                tbRoll.Text = (val(1) / 10.0).ToString("0.0 °");
+                HorizonView.Roll = val(1) / 10.0;
+                tbAlt.Text = (val(5) / 10.0).ToString("0.0 m");
+                tbTopHeight.Text = tbAlt.Text;
+                gpxRow[3] = val(5) / 10.0;
+                tbHeading.Text = val(8) + " °";
+                if (!_Simulate)
+                {
+                    HorizonView.rotate = val(8);
+                    ((CustomMarkerCopter)copter.Shape).rotate = val(8);
+                }
+                tbVolt.Text = volt.ToString("0.0 V");
+                tbTopVoltage.Text = tbVolt.Text;
+                pbTopVoltage.Value = volt;
+                pbTopVoltage.Foreground = new SolidColorBrush(volt < _dThresholdVoltageWarn ? Colors.Orange : Colors.LightSeaGreen);
+                tbCur.Text = (val(21) / 10.0).ToString("0.0 A");
+                tbTopCurrent.Text = tbCur.Text;
+                if (ctrl == 2)
+                {
+                    tbSpeed.Text = (val(11) / 100.0).ToString("0.0 m/s");
+                    if (!_Simulate) tbTopSpeed.Text = tbSpeed.Text;
+                    tbSats.Text = val(12).ToString();
+                    tbMagF.Text = val(13) + " %";
+                    tbTopEarthMag.Text = tbMagF.Text;
+                    tbSPI.Text = val(30).ToString();
+                    tbI2C.Text = val(31).ToString();
+                }
+            });
+            _warning(volt < _dThresholdVoltageCrit, ref _iVoltageJitter, ref _bAnimVoltageActive, ref _bVoiceVoltageActive, stbVoltageCritAnim, _bVoiceVoltPlay, "VoltageCrit");
+            if (ctrl == 2)
+                _warning(Math.Abs(val(13) - 100) > _iThresholdMagField, ref _iMagneticFieldJitter, ref _bAnimMagneticFieldActive, ref _bVoiceMagneticFieldActive, stbMagneticFieldAnim, _bVoiceMagneticFieldPlay, "MagneticField");
+        }
+
+        private void _processVersion(byte ctrl, byte[] data)
+        {
+            Log(LogMsgType.Normal, (ctrl == 1 ? "FC" : "NC") + " version " + data[0] + "." + data[1].ToString("D2") + (char)('a' + data[4]));
+        }
+
+        private void _processBLCtrl(byte[] data)
+        {
+            bool bHot = false;
+            this.Dispatcher.Invoke(() =>
+            {
+                // 5-byte records: motor index, current 0.1 A, temperature, max PWM, status.
+                for (int i = 0; i + 4 < data.Length; i += 5)
+                {
+                    int motor = data[i];
+                    if (motor < _iMotors)
+                    {
+                        while (dtMotors.Rows.Count <= motor)
+                            dtMotors.Rows.Add(dtMotors.Rows.Count + 1, 0.0, 0);
+                        dtMotors.Rows[motor][1] = data[i + 1] / 10.0;
+                        dtMotors.Rows[motor][2] = (int)data[i + 2];
+                        if (data[i + 2] >= _iThresholdBLCTRLTempWarn) bHot = true;
+                    }
+                }
+            });
+            _warning(bHot, ref _iBLCTRLTempJitter, ref _bAnimBLCTRLTempActive, ref _bVoiceBLCTRLTempActive, stbBLCTRLTempAnim, _bVoiceBLCTRLTempPlay, "BLCtrlTemp");
+        }
+
+        private void _processLicense(byte[] data)
+        {
+            // Five NUL-terminated fields: user, e-mail, feature, expiry date, licence.
+            string[] s = Encoding.ASCII.GetString(data).Split('\0');
+            this.Dispatcher.Invoke(() =>
+            {
+                tbDataLicenseUser.Text = s[0];
+                tbDataLicenseMail.Text = s[1];
+                tbDataLicenseFeature.Text = s[2];
+                tbDataLicenseExpire.Text = s[3];
+                tbDataLicenseLicense.Text = s[4];
+            });
+        }
+
+        /// <summary>
+        /// The first format carries in one record what the FC's debug data and the V2 records
+        /// carry, so it is handed on as those, in their units; speed and satellites go where the
+        /// NC's debug data puts them.
+        /// </summary>
+        private void _processNCData(byte[] data)
+        {
+            byte[] dbg = new byte[66];
+            Action<byte[], int, int> put16 = (a, i, v) => { a[i] = (byte)v; a[i + 1] = (byte)(v >> 8); };
+            put16(dbg, 2, (sbyte)data[64] * 10);                    // pitch, 0.1°
+            put16(dbg, 4, (sbyte)data[65] * 10);                    // roll, 0.1°
+            put16(dbg, 12, BitConverter.ToInt16(data, 51) / 2);     // altitude, 0.05 m -> 0.1 m
+            put16(dbg, 18, BitConverter.ToInt16(data, 60));         // heading
+            put16(dbg, 20, data[57]);                               // voltage, 0.1 V
+            put16(dbg, 44, BitConverter.ToUInt16(data, 78));        // current, 0.1 A
+            _processDebugVals(1, dbg);
+
+            int speed = BitConverter.ToUInt16(data, 58);
+            this.Dispatcher.Invoke(() =>
+            {
+                tbSpeed.Text = (speed / 100.0).ToString("0.0 m/s");
+                if (!_Simulate) tbTopSpeed.Text = tbSpeed.Text;
+                tbSats.Text = data[50].ToString();
+            });
+
+            // Type 11 goes first, as it brings the second status word that the others show.
+            foreach (byte type in new byte[] { 11, 12, 13, 14, 15, 16 })
+            {
+                byte[] rec = new byte[26];
+                rec[0] = type;
+                Buffer.BlockCopy(data, 1, rec, 1, 8);   // longitude, latitude
+                rec[11] = (byte)(speed * 36 / 1000);    // cm/s -> km/h
+                rec[12] = data[67];
+                switch (type)
+                {
+                    case 11:
+                        rec[13] = data[74];
+                        rec[14] = data[68];
+                        rec[16] = data[69];
+                        break;
+                    case 12:
+                        rec[23] = data[66];
+                        break;
+                    case 13:
+                        rec[23] = data[70];
+                        rec[25] = (byte)_LipoCells;
+                        break;
+                    case 14:
+                        put16(rec, 13, BitConverter.ToUInt16(data, 55));
+                        put16(rec, 15, BitConverter.ToUInt16(data, 44));
+                        put16(rec, 18, BitConverter.ToUInt16(data, 27));
+                        rec[23] = data[50];
+                        break;
+                    case 15:
+                        rec[13] = data[48];
+                        rec[14] = data[49];
+                        rec[15] = data[73];
+                        break;
+                    case 16:
+                        put16(rec, 17, BitConverter.ToUInt16(data, 80));
+                        rec[21] = (byte)(BitConverter.ToInt16(data, 62) / 2);
+                        break;
+                }
+                _processNCDataV2(rec);
+            }
+        }
+
+        private void _processOSDSingle(byte[] data)
+        {
+            iOSDPage = data[0];
+            if (iOSDMax != data[1])
+            {
+                iOSDMax = data[1];
+                _initOSDCB();
+            }
+            OSD(LogMsgType.Normal, _osdText(data, 2), true);
+        }
+
+        private void _processOSDAuto(byte[] data)
+        {
+            OSD(LogMsgType.Normal, _osdText(data, 0), true);
+        }
+
+        /// <summary>
+        /// The 80 OSD chars from start on, as 4 lines of 20.
+        /// </summary>
+        private static string _osdText(byte[] data, int start)
+        {
+            string s = Encoding.ASCII.GetString(data, start, 20);
+            for (int line = 1; line < 4; line++)
+                s += "\r" + Encoding.ASCII.GetString(data, start + line * 20, 20);
+            return s;
+        }
+
+        private void _processWPData(byte[] data)
+        {
+            // [0] count, [1] index, then the 30-byte record as _sendWayPoint builds it.
+            if (_bGetWPCount)
+            {
+                _iWPCount = data[0];
+                _bGetWPCount = false;
+            }
+            else if (_bGetWP)
+            {
+                int type = data[21];
+                string name = Encoding.ASCII.GetString(data, 26, 4).TrimEnd('\0');
+                PointLatLng p = new PointLatLng(BitConverter.ToInt32(data, 6) / 10000000.0, BitConverter.ToInt32(data, 2) / 10000000.0);
+                this.Dispatcher.Invoke(() =>
+                {
+                    dtWaypoints.Rows.Add(data[1], type, name, p.Lat, p.Lng, BitConverter.ToInt32(data, 10) / 10.0,
+                        BitConverter.ToInt16(data, 15), data[24], data[23], data[17], data[18], data[30], (sbyte)data[25], data[19], data[22]);
+                    GMapMarker m = new GMapMarker(p);
+                    CustomMarkerWP wp = new CustomMarkerWP(this, m, name, type);
+                    wp.setColor(_wpColor(type));
+                    wp.mouseCaptured += (isCaptured) => _WPisMouseCaptured = isCaptured;
+                    wp.newPosition += (w) =>
+                    {
+                        DataRow dr = dtWaypoints.Rows[wpOffset[wpList.IndexOf(m)]];
+                        dr[3] = m.Position.Lat;
+                        dr[4] = m.Position.Lng;
+                    };
+                    m.Shape = wp;
+                    m.Offset = new Point(-11.5, -11.5);
+                    MainMap.Markers.Add(m);
+                    wpList.Add(m);
+                    wpOffset.Add(dtWaypoints.Rows.Count - 1);
+                    _setMapItemsSize("WP", SliderWPZoom.Value);
+                });
+                _iWPIndex = data[1];
+                if (data[1] >= _iWPCount) _bGetWP = false;
+            }
+        }
+
+        /// <summary>
+        /// Colour name chosen for a waypoint type: 0 waypoint, 1 POI, 2 failsafe, 3 landing.
+        /// </summary>
+        private string _wpColor(int type)
+        {
+            ComboBox[] colorBoxes = { comboBoxWPColor, comboBoxPOIColor, comboBoxFSColor, comboBoxLandingColor };
+            return _colors[colorBoxes[type].SelectedIndex];
         }
     }
 }

@@ -132,6 +132,17 @@ namespace PelveNex
             else
                 Log(LogMsgType.Error, "NOT CONNECTED!");
         }
+        private void _sendControllerMessage(char cmd, byte addr, params byte[] data)
+        {
+            if (serialPortCtrl.Port.IsOpen)
+            {
+                Stream port = serialPortCtrl.Port.BaseStream;
+                byte[] _sendMsg = FlightControllerMessage.CreateMessage(cmd, addr, data);
+                port.Write(_sendMsg, 0, _sendMsg.Length);
+            }
+            else
+                Log(LogMsgType.Error, "NOT CONNECTED!");
+        }
         private void _readNCError()
         {
             _sendControllerMessage('e', 2);

@@ -134,6 +134,9 @@ namespace PelveNex
                 sTmp = ini.IniReadValue("style", "scaleFullHorizon");
                 if (sTmp != "")
                     scaleFullHorizon = Convert.ToDouble(sTmp);
+                sTmp = ini.IniReadValue("style", "horizon");
+                if (sTmp != "")
+                    chkBoxShowHorizon.IsChecked = Convert.ToBoolean(sTmp);
 
                 // Various
                 sTmp = ini.IniReadValue("general", "LiPoCells");
@@ -387,7 +390,6 @@ namespace PelveNex
                 ini.IniWriteValue("style", "scaleFullOSD", scaleFullOSD.ToString());
                 ini.IniWriteValue("style", "scaleFullLOG", scaleFullLOG.ToString());
                 ini.IniWriteValue("style", "scaleFullHorizon", scaleFullHorizon.ToString());
-                // This key is written, but _readIni does not read it back.
                 ini.IniWriteValue("style", "horizon", chkBoxShowHorizon.IsChecked.ToString());
 
                 // Various
@@ -417,8 +419,7 @@ namespace PelveNex
                 // IsChecked.Value throws if the check box is in its indeterminate state; the
                 // top-bar keys above write the nullable directly instead.
                 ini.IniWriteValue("waypoints", "showWPMaxRange", checkBoxShowWPMaxRange.IsChecked.Value.ToString());
-                // This writes the check box state, but _readIni restores _bAutoWPEdit from this
-                // key, not the check box.
+                // The check box mirrors _bAutoWPEdit, which _readIni restores from this key.
                 ini.IniWriteValue("waypoints", "autoShowWPEdit", checkBoxAutoShowWPEdit.IsChecked.Value.ToString());
                 ini.IniWriteValue("waypoints", "WPMaxRangecolor", comboBoxWPMaxRangeColor.SelectedIndex.ToString());
                 ini.IniWriteValue("waypoints", "WPDefPrefix", _wpDefPrefix);

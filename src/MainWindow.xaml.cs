@@ -1,4 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Windows;
+using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Imaging;
@@ -15,9 +23,9 @@ using GMap.NET;
 using GMap.NET.MapProviders;
 using GMap.NET.WindowsPresentation;
 using PelveNex.ArtificialHorizon;
+using PelveNex.GMapCustomMarkers;
 using Touchless.Vision;
 using Touchless.Vision.Camera;
-using Keypad.Drivers;
 using Microsoft.Win32;
 
 namespace PelveNex
@@ -146,6 +154,225 @@ namespace PelveNex
         /// </summary>
         private Point pWPOffset;
         #endregion
+
+        #region "state"
+        /// <summary>
+        /// Kinds of log entry; LogMsgTypeColor holds one colour per member, in this order.
+        /// </summary>
+        public enum LogMsgType { Normal, Warning, Error };
+        private Color[] LogMsgTypeColor = { Colors.Black, Colors.DarkOrange, Colors.Red };
+
+        /// <summary>
+        /// Texts of the NC error codes 1 to 43; index 0 is unused.
+        /// </summary>
+        static readonly string[] NC_Error = { "", "FC not compatible", "Compass module not compatible",
+            "No FC communication", "No compass communication", "No GPS communication", "Bad compass value",
+            "RC signal lost", "FC SPI receive error", "No NC communication", "FC pitch gyro", "FC roll gyro",
+            "FC yaw gyro", "FC pitch accelerometer", "FC roll accelerometer", "FC vertical accelerometer",
+            "Pressure sensor", "FC I2C", "Motor controller missing", "Mixer error", "Carefree error",
+            "GPS lost", "Magnet error", "Motor restart", "Motor controller limitation",
+            "Waypoint out of range", "No SD card", "SD logging aborted", "Flying range exceeded",
+            "Maximum altitude", "No GPS fix", "Compass not calibrated", "Motor controller self test",
+            "No external compass", "Compass sensor", "Failsafe position", "Redundancy error",
+            "Redundancy test", "GPS update rate", "CAN bus error", "RC 5 V supply", "Power supply",
+            "Accelerometer not calibrated", "Parachute" };
+        /// <summary>
+        /// A web search for "NC error n" and its text, for each code.
+        /// </summary>
+        static readonly string[] NC_Error_Link = NC_Error.Select((s, n) => n == 0 ? "" :
+            "https://duckduckgo.com/?q=" + Uri.EscapeDataString("NC error " + n + " " + s)).ToArray();
+
+        DataTable dtWaypoints;
+        DataTable dtMotors;
+        DataTable dtGPX;
+        List<GMapMarker> wpList = new List<GMapMarker>();
+        /// <summary>
+        /// Row of dtWaypoints for each marker in wpList.
+        /// </summary>
+        List<int> wpOffset = new List<int>();
+        CustomMarker cWPBound;
+        WinState winState = new WinState();
+        Thickness _camImageMargin;
+        object lockObj = new object();
+        global::MediaPlayer.MediaPlayer mediaPlayer = new global::MediaPlayer.MediaPlayer();
+        /// <summary>
+        /// The program's folder, without a trailing separator.
+        /// </summary>
+        string filePath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+        /// <summary>
+        /// Folder names under Voice\, one per voice language.
+        /// </summary>
+        string[] _voiceLanguage;
+        /// <summary>
+        /// Colour names in the order of the colour combo boxes' items.
+        /// </summary>
+        string[] _colors = { "red", "green", "blue", "yellow", "pink" };
+
+        Point pTouch1, pTouch2;
+        double dDistance;
+        int iFirstStylusID = -1;
+        bool bFirstAccess = true;
+
+        bool _init, _bCBInit, bReadContinously, _bConnErr, _bErrorLog, _Simulate, _WPisMouseCaptured, _bAirborne;
+        bool _bSatFix, _bFirstSatFix, _bGetWP, _bGetWPCount;
+        bool _bAnimDistanceActive, _bAnimRCLevelActive, _bAnimSatFixActive, _bAnimVoltageActive, _bAnimMagneticFieldActive, _bAnimBLCTRLTempActive;
+        bool _bVoiceDistanceActive, _bVoiceRCLevelActive, _bVoiceSatFixActive, _bVoiceVoltageActive, _bVoiceMagneticFieldActive, _bVoiceBLCTRLTempActive;
+        int _iDistanceJitter, _iRCLevelJitter, _iSatsJitter, _iSatsLast, _iVoltageJitter, _iMagneticFieldJitter, _iBLCTRLTempJitter, _iFirstSatFix;
+        int _iCtrlAct, _iLifeCounter, crcError, _iWPCount, _iWPIndex, _wpCount, iOSDPage, iOSDMax;
+        int _wpIndex = -1;
+        int _iWPTimeout = 100;
+        double dWPMaxRange;
+        byte OSDSTATUSFLAGS1, OSDSTATUSFLAGS2;
+
+        // Settings: these first-start values are what a new ini file gets.
+        bool _debugDataAutorefresh = true, _navCtrlDataAutorefresh = true, _blctrlDataAutorefresh = true, _OSDAutorefresh = true;
+        byte debugInterval = 50, navctrlInterval = 50, blctrlInterval = 50, OSDInterval = 50;
+        int _LipoCells = 4, _iMotors = 4, _iUILanguage, _iVoiceIndex;
+        bool _bLiPoAutoDetect = true;
+        double _dLipoVMax, _dLipoVMin;
+        bool _bFollowCopter, _bAutoHome = true, _bGPXLog;
+        string _mapPosition = "48.137;11.575";
+        double _dThresholdVoltageWarn = 14.8, _dThresholdVoltageCrit = 14.0, _dThresholdDistanceWarn = 250, _dThresholdDistanceMax = 500;
+        int _iThresholdRC = 100, _iThresholdMagField = 15, _iThresholdBLCTRLTempWarn = 80;
+        bool _bVoiceVoltPlay = true, _bVoiceSatFixPlay = true, _bVoiceMagneticFieldPlay = true, _bVoiceDistancePlay = true, _bVoiceRCLevelPlay = true, _bVoiceBLCTRLTempPlay = true;
+        bool _bShowWPRoute, _bAutoWPEdit, _wpAddCopterHeight, _wpAddCopterHeading, _bSaveWinStateFull, _bSaveWinStateNormal;
+        string _wpDefPrefix = "P";
+        int _wpDefAltitude = 20, _wpDefHeading, _wpDefCBoxHeading, _wpDefSpeed = 30, _wpDefCBoxSpeed, _wpDefClimb = 30, _wpDefCBoxClimb;
+        int _wpDefRadius = 10, _wpDefHoldtime = 5, _wpDefAutotrig, _wpDefCamangle, _wpDefCBoxCamangle, _wpDefOut1;
+        double scaleNormalAll = 1.0, scaleNormalTopBar = 1.0, scaleNormalMotors = 1.0, scaleNormalOSD = 1.0, scaleNormalLOG = 1.0, scaleNormalHorizon = 1.0;
+        double scaleFullAll = 1.0, scaleFullTopBar = 1.0, scaleFullMotors = 1.0, scaleFullOSD = 1.0, scaleFullLOG = 1.0, scaleFullHorizon = 1.0;
+        int[] serChan = { 127, 127, 127, 127, 127, 127, 127, 127, 127, 127, 127, 127 };
+        string[] serChanTitle = { "", "", "", "", "", "", "", "", "", "", "", "" };
+        int[] serChan_sub = { 0, 127, 254, 0, 127, 254, 0, 127, 254, 0, 127, 254 };
+        #endregion
+
+        public MainWindow()
+        {
+            // The layout has no x:Class, so its named elements are looked up here by field name.
+            FrameworkElement root = (FrameworkElement)Application.LoadComponent(new Uri("/PelveNex;component/MainWindow.xaml", UriKind.Relative));
+            Content = root;
+            foreach (FieldInfo field in GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+            {
+                object element = root.FindName(field.Name);
+                if (element != null && field.FieldType.IsInstanceOfType(element))
+                    field.SetValue(this, element);
+            }
+            Title = "PelveNex";
+            Closing += MainWindow_Closing;
+
+            _init = true;
+            dtWaypoints = new DataTable();
+            dtWaypoints.Columns.Add("Nr", typeof(int));
+            dtWaypoints.Columns.Add("Type", typeof(int));
+            dtWaypoints.Columns.Add("Name", typeof(string));
+            dtWaypoints.Columns.Add("Lat", typeof(double));
+            dtWaypoints.Columns.Add("Lon", typeof(double));
+            dtWaypoints.Columns.Add("Alt", typeof(double));
+            foreach (string column in new[] { "Heading", "Speed", "Climbrate", "Radius", "Holdtime", "AutoTrigger", "CamAngle", "Event", "Out1" })
+                dtWaypoints.Columns.Add(column, typeof(int));
+            WaypointGrid.ItemsSource = dtWaypoints.DefaultView;
+            dtMotors = new DataTable();
+            dtMotors.Columns.Add("M", typeof(int));
+            dtMotors.Columns.Add("A", typeof(double));
+            dtMotors.Columns.Add("°C", typeof(int));
+            dgvMotors1.ItemsSource = dtMotors.DefaultView;
+            dtGPX = new DataTable();
+            dtGPX.Columns.Add("Nr", typeof(int));
+            dtGPX.Columns.Add("Lat", typeof(double));
+            dtGPX.Columns.Add("Lon", typeof(double));
+            dtGPX.Columns.Add("Ele", typeof(double));
+            dtGPX.Columns.Add("Time", typeof(string));
+            gpxRow = dtGPX.NewRow();
+
+            _voiceLanguage = Directory.GetDirectories(filePath + "\\Voice").Select(System.IO.Path.GetFileName).ToArray();
+            comboBoxVoiceLanguage.ItemsSource = _voiceLanguage;
+            ComboBox[] colorBoxes = { comboBoxWPColor, comboBoxPOIColor, comboBoxFSColor, comboBoxCopterColor, comboBoxCopterHeadingColor, comboBoxLandingColor, comboBoxRouteColor, comboBoxWPMaxRangeColor };
+            for (int i = 0; i < colorBoxes.Length; i++)
+            {
+                colorBoxes[i].ItemsSource = _colors;
+                colorBoxes[i].SelectedIndex = i % _colors.Length;
+            }
+
+            _readIni();
+
+            chkbAutoDbg.IsChecked = _debugDataAutorefresh;
+            chkbAutoNav.IsChecked = _navCtrlDataAutorefresh;
+            chkbAutoBL.IsChecked = _blctrlDataAutorefresh;
+            chkbAutoOSD.IsChecked = _OSDAutorefresh;
+            cBoxTimingsDebug.SelectedItem = (debugInterval * 10).ToString();
+            cBoxTimingsNav.SelectedItem = (navctrlInterval * 10).ToString();
+            cBoxTimingsBl.SelectedItem = (blctrlInterval * 10).ToString();
+            cBoxTimingsOSD.SelectedItem = (OSDInterval * 10).ToString();
+            cBoxLiPoCells.SelectedIndex = _LipoCells - 3;
+            _LipoMinMax();
+            chkbAutoLiPoDetect.IsChecked = _bLiPoAutoDetect;
+            cBoxMotors.SelectedIndex = _iMotors - 3;
+            checkBoxFollowCopter.IsChecked = _bFollowCopter;
+            checkBoxAutoSetHP.IsChecked = _bAutoHome;
+            checkBoxGPXLog.IsChecked = _bGPXLog;
+            sliderThresholdVoltageWarn.Value = _dThresholdVoltageWarn;
+            sliderThresholdVoltageCrit.Value = _dThresholdVoltageCrit;
+            sliderThresholdDistanceWarn.Value = _dThresholdDistanceWarn;
+            sliderThresholdBLCtrlTempWarn.Value = _iThresholdBLCTRLTempWarn;
+            checkBoxThresholdVoltageVoice.IsChecked = _bVoiceVoltPlay;
+            checkBoxSatfixLost.IsChecked = _bVoiceSatFixPlay;
+            checkBoxMagneticField.IsChecked = _bVoiceMagneticFieldPlay;
+            checkBoxThresholdDistanceVoice.IsChecked = _bVoiceDistancePlay;
+            checkBoxRClevel.IsChecked = _bVoiceRCLevelPlay;
+            checkBoxBLCtrlTempVoice.IsChecked = _bVoiceBLCTRLTempPlay;
+            comboBoxVoiceLanguage.SelectedIndex = _iVoiceIndex;
+            checkBoxAutoShowWPEdit.IsChecked = _bAutoWPEdit;
+            _bSaveWinStateFull = chkBoxSaveFullScreenState.IsChecked == true;
+            _bSaveWinStateNormal = chkBoxSaveNormalState.IsChecked == true;
+            checkBoxAutoShowWPEdit.Click += (s, e) => _bAutoWPEdit = checkBoxAutoShowWPEdit.IsChecked == true;
+
+            _initSerialCtrl();
+            _setScaleSliders(false);
+
+            string[] mapPosition = _mapPosition.Split(';');
+            MainMap.Position = new PointLatLng(double.Parse(mapPosition[0], CultureInfo.InvariantCulture), double.Parse(mapPosition[1], CultureInfo.InvariantCulture));
+            MainMap.Zoom = (int)sliderMapZoom.Value;
+
+            copter = new GMapMarker(MainMap.Position);
+            CustomMarkerCopter copterShape = new CustomMarkerCopter(this, copter, "", _colors[comboBoxCopterColor.SelectedIndex]);
+            copterShape.setCopterColor(_colors[comboBoxCopterColor.SelectedIndex]);
+            copterShape.setHeadingColor(_colors[comboBoxCopterHeadingColor.SelectedIndex]);
+            copter.Shape = copterShape;
+            copter.Offset = new Point(-30, -30);
+            MainMap.Markers.Add(copter);
+            _setMapItemsSize("Copter", SliderCopterZoom.Value);
+
+            stbSatFixLostAnim = _blinkAnim(tbTopSats);
+            stbMagneticFieldAnim = _blinkAnim(tbTopEarthMag);
+            stbBLCTRLTempAnim = _blinkAnim(rectMotorTempWarn);
+            stbRCLevelAnim = _blinkAnim(tbTopRC);
+            stbVoltageCritAnim = _blinkAnim(tbTopVoltage);
+            stbDistanceWarnAnim = _blinkAnim(tbTopDistanceHP);
+            _init = false;
+        }
+
+        private void MainWindow_Closing(object sender, CancelEventArgs e)
+        {
+            _mapPosition = MainMap.Position.Lat.ToString(CultureInfo.InvariantCulture) + ";" + MainMap.Position.Lng.ToString(CultureInfo.InvariantCulture);
+            _writeIni();
+            if (serialPortCtrl.Port.IsOpen)
+                serialPortCtrl.Close();
+        }
+
+        /// <summary>
+        /// A storyboard that blinks the element until it is stopped.
+        /// </summary>
+        private Storyboard _blinkAnim(UIElement target)
+        {
+            DoubleAnimation blink = new DoubleAnimation(0, 1, TimeSpan.FromMilliseconds(400));
+            blink.AutoReverse = true;
+            blink.RepeatBehavior = RepeatBehavior.Forever;
+            Storyboard.SetTarget(blink, target);
+            Storyboard.SetTargetProperty(blink, new PropertyPath(UIElement.OpacityProperty));
+            Storyboard stb = new Storyboard();
+            stb.Children.Add(blink);
+            return stb;
+        }
 
         #region "named controls"
         /// <summary>

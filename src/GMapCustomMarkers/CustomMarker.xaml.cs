@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 using GMap.NET.WindowsPresentation;
 
 namespace PelveNex.GMapCustomMarkers
@@ -48,7 +49,7 @@ namespace PelveNex.GMapCustomMarkers
 			MouseEnter += new MouseEventHandler(MarkerControl_MouseEnter);
 			MouseLeave += new MouseEventHandler(MarkerControl_MouseLeave);
 			MouseMove += new MouseEventHandler(CustomMarker_MouseMove);
-			MouseLeftButtonUp += new MouseButtonEventHandler(CustomMarker_MouseLeftButtonUp);
+			MouseLeftButtonUp += new MouseButtonEventHandler(CustomMarkerWP_MouseLeftButtonUp);
 			MouseLeftButtonDown += new MouseButtonEventHandler(CustomMarker_MouseLeftButtonDown);
 			this.StylusEnter += new StylusEventHandler(CustomMarker_StylusEnter);
 			this.StylusLeave += new StylusEventHandler(CustomMarker_StylusLeave);
@@ -170,9 +171,29 @@ namespace PelveNex.GMapCustomMarkers
 			}
 		}
 
+		/// <summary>
+		/// Colours the ring's stroke by the colour names that CustomMarkerWP knows.
+		/// </summary>
 		public void setColor(string sColor)
 		{
-
+			switch (sColor)
+			{
+				case "red":
+					ellipse.Stroke = new SolidColorBrush(Color.FromArgb(255, 255, 58, 0));
+					break;
+				case "green":
+					ellipse.Stroke = new SolidColorBrush(Color.FromArgb(255, 0, 255, 0));
+					break;
+				case "yellow":
+					ellipse.Stroke = new SolidColorBrush(Color.FromArgb(255, 255, 255, 0));
+					break;
+				case "blue":
+					ellipse.Stroke = new SolidColorBrush(Color.FromArgb(255, 0, 255, 255));
+					break;
+				case "pink":
+					ellipse.Stroke = new SolidColorBrush(Color.FromArgb(255, 255, 0, 255));
+					break;
+			}
 		}
 
         private void CustomMarker_SizeChanged(object sender, SizeChangedEventArgs e)

@@ -1,5 +1,4 @@
 using GMap.NET.WindowsPresentation;
-using PelveNex.Properties;
 using System;
 using System.Windows;
 using System.Windows.Controls;
