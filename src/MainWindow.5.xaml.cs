@@ -722,5 +722,60 @@ namespace PelveNex
                 serChan_sub[6] = Convert.ToInt16(textBoxSerial3_val1.Text);
             }
         }
+
+        private void textBoxSerial3_val2_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (textBoxSerial3_val2.Text.Length > 0 & !_init)
+            {
+                serChan_sub[7] = Convert.ToInt16(textBoxSerial3_val2.Text);
+            }
+        }
+
+        private void textBoxSerial3_val3_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (textBoxSerial3_val3.Text.Length > 0 & !_init)
+            {
+                serChan_sub[8] = Convert.ToInt16(textBoxSerial3_val3.Text);
+            }
+        }
+
+        private void btnSer3_0_Click(object sender, RoutedEventArgs e)
+        {
+            SerChan3ScaleSlider.Value = 0;
+        }
+
+        private void btnSer3_127_Click(object sender, RoutedEventArgs e)
+        {
+            SerChan3ScaleSlider.Value = 127;
+        }
+
+        private void btnSer3_254_Click(object sender, RoutedEventArgs e)
+        {
+            SerChan3ScaleSlider.Value = 254;
+        }
+
+        private void btnSer3_val1_Click(object sender, RoutedEventArgs e)
+        {
+            if (textBoxSerial3_val1.Text.Length > 0)
+            {
+                SerChan3ScaleSlider.Value = (int)Convert.ToInt16(textBoxSerial3_val1.Text);
+            }
+        }
+
+        private void btnSer3_val2_Click(object sender, RoutedEventArgs e)
+        {
+            if (textBoxSerial3_val2.Text.Length > 0)
+            {
+                SerChan3ScaleSlider.Value = (int)Convert.ToInt16(textBoxSerial3_val2.Text);
+            }
+        }
+
+        private void btnSer3_val3_Click(object sender, RoutedEventArgs e)
+        {
+            if (textBoxSerial3_val3.Text.Length > 0)
+            {
+                SerChan3ScaleSlider.Value = (int)Convert.ToInt16(textBoxSerial3_val3.Text);
+            }
+        }
     }
 }
