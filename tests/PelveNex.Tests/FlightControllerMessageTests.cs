@@ -40,6 +40,13 @@ namespace PelveNex.Tests
             Assert.Equal('w', cmd);
             Assert.Equal(2, ctrl);
             Assert.Equal(payload, dataset);
+
+            // The trailing '\r' may be missing: the checksum is still found before the end.
+            byte[] withoutCr = new byte[frame.Length - 1];
+            System.Array.Copy(frame, withoutCr, withoutCr.Length);
+            FlightControllerMessage.ParseMessage(withoutCr, out cmd, out ctrl, out dataset);
+            Assert.Equal(2, ctrl);
+            Assert.Equal(payload, dataset);
         }
 
         [Fact]
