@@ -279,7 +279,7 @@ namespace PelveNex
             dtMotors = new DataTable();
             dtMotors.Columns.Add("M", typeof(int));
             dtMotors.Columns.Add("A", typeof(double));
-            dtMotors.Columns.Add("°C", typeof(int));
+            dtMotors.Columns.Add("T", typeof(int));
             dgvMotors1.ItemsSource = dtMotors.DefaultView;
             dtGPX = new DataTable();
             dtGPX.Columns.Add("Nr", typeof(int));
