@@ -61,10 +61,6 @@ namespace PelveNex.GMapCustomMarkers
 			setType();
         }
 
-		private void CustomMarker_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
-		{
-		}
-
 		private void CustomMarker_StylusUp(object sender, StylusEventArgs e)
 		{
 			// Only a stylus that this control captured on StylusDown counts as a drag, so a stray
