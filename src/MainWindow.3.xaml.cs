@@ -293,12 +293,13 @@ namespace PelveNex
                                 }
 
                                 // We do not move map if copter is tiggres as it is irritating a little bit during fligh preparation
+                                // The copter marker moves in both cases.
+                                _setCopterData(osd.Pos());
                                 if (!_bFollowCopter)
                                 {
                                     // Before the flight the map only recentres when the copter
                                     // leaves the visible area. In follow mode it recentres on
                                     // every record.
-                                    _setCopterData(osd.Pos());
                                     if (!MainMap.ViewArea.Contains(osd.Pos()))
                                         this.Dispatcher.Invoke(() => MainMap.Position = osd.Pos());
                                 }
@@ -650,7 +651,7 @@ namespace PelveNex
             put16(dbg, 2, (sbyte)data[64] * 10);                    // pitch, 0.1°
             put16(dbg, 4, (sbyte)data[65] * 10);                    // roll, 0.1°
             put16(dbg, 12, BitConverter.ToInt16(data, 51) / 2);     // altitude, 0.05 m -> 0.1 m
-            put16(dbg, 18, BitConverter.ToInt16(data, 60));         // heading
+            put16(dbg, 18, BitConverter.ToInt16(data, 62));         // compass heading
             put16(dbg, 20, data[57]);                               // voltage, 0.1 V
             put16(dbg, 44, BitConverter.ToUInt16(data, 78));        // current, 0.1 A
             _processDebugVals(1, dbg);

@@ -454,6 +454,8 @@ namespace PelveNex
         private void MainWindow_Closing(object sender, CancelEventArgs e)
         {
             _mapPosition = MainMap.Position.Lat.ToString(CultureInfo.InvariantCulture) + ";" + MainMap.Position.Lng.ToString(CultureInfo.InvariantCulture);
+            if (winState.isMaximized ? _bSaveWinStateFull : _bSaveWinStateNormal)
+                _saveScaleSliders(winState.isMaximized);
             _writeIni();
             _saveGPXLog();
             timer.Stop();
