@@ -538,7 +538,7 @@ namespace PelveNex
                                 rLen = rN1 + 1;
                                 rtfError.Selection.Select(
                                        rtfError.Document.ContentStart.GetPositionAtOffset(n),
-                                       GetTextPositionAtOffset(rtfError.Document.ContentStart.GetPositionAtOffset(n), rLen));
+                                       GetTextPositionAtOffset(rtfError.Document.ContentStart.GetPositionAtOffset(n), rLen - n));
                                 rtfError.Selection.Text = string.Empty;
                                 if (rtfError.Document.ContentEnd.GetTextRunLength(LogicalDirection.Backward) < 2) _bErrorLog = false;
                             }
@@ -547,7 +547,7 @@ namespace PelveNex
                         {
                             rtfError.Selection.Select(
                             rtfError.Document.ContentStart.GetPositionAtOffset(n),
-                            GetTextPositionAtOffset(rtfError.Document.ContentStart.GetPositionAtOffset(n), rLen));
+                            GetTextPositionAtOffset(rtfError.Document.ContentStart.GetPositionAtOffset(n), rLen - n));
                             rtfError.Selection.Text = string.Empty;
                             if (rtfError.Document.ContentEnd.GetTextRunLength(LogicalDirection.Backward) < 2) _bErrorLog = false;
                         }

@@ -23,7 +23,7 @@ namespace PelveNex
     {
         private void _processNCDataV2(byte[] data)
         {
-            short i;
+            int i;
             int iVal;
 
             // The first byte is the record type, and only types below 17 are decoded here. Every

@@ -295,7 +295,7 @@ namespace PelveNex
                         j++;
                     }
                     if (!bErr)
-                        Log(LogMsgType.Normal, dtWaypoints.Rows.Count.ToString() + " WP sent to Copter");
+                        Log(LogMsgType.Normal, (dtWaypoints.Rows.Count - iStart).ToString() + " WP sent to Copter");
                 }
             }
             else

@@ -532,28 +532,27 @@ namespace PelveNex
 
         private void textBoxSerial1_val1_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // The non-short-circuit & still evaluates both sides, but it has no side effect here.
-            // Text that is not an integer, or that is outside the Int16 range, throws inside the
-            // event handler.
-            if (textBoxSerial1_val1.Text.Length > 0 & !_init)
+            // Text that is not an integer, or that is outside the Int16 range, such as a lone minus
+            // sign while typing, leaves the stored preset as it was.
+            if (short.TryParse(textBoxSerial1_val1.Text, out short val) & !_init)
             {
-                serChan_sub[0] = Convert.ToInt16(textBoxSerial1_val1.Text);
+                serChan_sub[0] = val;
             }
         }
 
         private void textBoxSerial1_val2_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (textBoxSerial1_val2.Text.Length > 0 & !_init)
+            if (short.TryParse(textBoxSerial1_val2.Text, out short val) & !_init)
             {
-                serChan_sub[1] = Convert.ToInt16(textBoxSerial1_val2.Text);
+                serChan_sub[1] = val;
             }
         }
 
         private void textBoxSerial1_val3_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (textBoxSerial1_val3.Text.Length > 0 & !_init)
+            if (short.TryParse(textBoxSerial1_val3.Text, out short val) & !_init)
             {
-                serChan_sub[2] = Convert.ToInt16(textBoxSerial1_val3.Text);
+                serChan_sub[2] = val;
             }
         }
 
@@ -563,11 +562,11 @@ namespace PelveNex
         /// </summary>
         private void btnSer1_val1_Click(object sender, RoutedEventArgs e)
         {
-            if (textBoxSerial1_val1.Text.Length > 0)
+            if (short.TryParse(textBoxSerial1_val1.Text, out short val))
             {
                 // If the slider's range does not include the preset value, the slider coerces it,
                 // and ValueChanged reports the coerced value.
-                SerChan1ScaleSlider.Value = (int)Convert.ToInt16(textBoxSerial1_val1.Text);
+                SerChan1ScaleSlider.Value = val;
             }
         }
 
@@ -592,17 +591,17 @@ namespace PelveNex
 
         private void btnSer1_val2_Click(object sender, RoutedEventArgs e)
         {
-            if (textBoxSerial1_val2.Text.Length > 0)
+            if (short.TryParse(textBoxSerial1_val2.Text, out short val))
             {
-                SerChan1ScaleSlider.Value = (int)Convert.ToInt16(textBoxSerial1_val2.Text);
+                SerChan1ScaleSlider.Value = val;
             }
         }
 
         private void btnSer1_val3_Click(object sender, RoutedEventArgs e)
         {
-            if (textBoxSerial1_val3.Text.Length > 0)
+            if (short.TryParse(textBoxSerial1_val3.Text, out short val))
             {
-                SerChan1ScaleSlider.Value = (int)Convert.ToInt16(textBoxSerial1_val3.Text);
+                SerChan1ScaleSlider.Value = val;
             }
         }
 
@@ -631,25 +630,25 @@ namespace PelveNex
         /// </summary>
         private void textBoxSerial2_val1_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (textBoxSerial2_val1.Text.Length > 0 & !_init)
+            if (short.TryParse(textBoxSerial2_val1.Text, out short val) & !_init)
             {
-                serChan_sub[3] = Convert.ToInt16(textBoxSerial2_val1.Text);
+                serChan_sub[3] = val;
             }
         }
 
         private void textBoxSerial2_val2_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (textBoxSerial2_val2.Text.Length > 0 & !_init)
+            if (short.TryParse(textBoxSerial2_val2.Text, out short val) & !_init)
             {
-                serChan_sub[4] = Convert.ToInt16(textBoxSerial2_val2.Text);
+                serChan_sub[4] = val;
             }
         }
 
         private void textBoxSerial2_val3_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (textBoxSerial2_val3.Text.Length > 0 & !_init)
+            if (short.TryParse(textBoxSerial2_val3.Text, out short val) & !_init)
             {
-                serChan_sub[5] = Convert.ToInt16(textBoxSerial2_val3.Text);
+                serChan_sub[5] = val;
             }
         }
 
@@ -670,25 +669,25 @@ namespace PelveNex
 
         private void btnSer2_val1_Click(object sender, RoutedEventArgs e)
         {
-            if (textBoxSerial2_val1.Text.Length > 0)
+            if (short.TryParse(textBoxSerial2_val1.Text, out short val))
             {
-                SerChan2ScaleSlider.Value = (int)Convert.ToInt16(textBoxSerial2_val1.Text);
+                SerChan2ScaleSlider.Value = val;
             }
         }
 
         private void btnSer2_val2_Click(object sender, RoutedEventArgs e)
         {
-            if (textBoxSerial2_val2.Text.Length > 0)
+            if (short.TryParse(textBoxSerial2_val2.Text, out short val))
             {
-                SerChan2ScaleSlider.Value = (int)Convert.ToInt16(textBoxSerial2_val2.Text);
+                SerChan2ScaleSlider.Value = val;
             }
         }
 
         private void btnSer2_val3_Click(object sender, RoutedEventArgs e)
         {
-            if (textBoxSerial2_val3.Text.Length > 0)
+            if (short.TryParse(textBoxSerial2_val3.Text, out short val))
             {
-                SerChan2ScaleSlider.Value = (int)Convert.ToInt16(textBoxSerial2_val3.Text);
+                SerChan2ScaleSlider.Value = val;
             }
         }
 
@@ -717,25 +716,25 @@ namespace PelveNex
         /// </summary>
         private void textBoxSerial3_val1_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (textBoxSerial3_val1.Text.Length > 0 & !_init)
+            if (short.TryParse(textBoxSerial3_val1.Text, out short val) & !_init)
             {
-                serChan_sub[6] = Convert.ToInt16(textBoxSerial3_val1.Text);
+                serChan_sub[6] = val;
             }
         }
 
         private void textBoxSerial3_val2_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (textBoxSerial3_val2.Text.Length > 0 & !_init)
+            if (short.TryParse(textBoxSerial3_val2.Text, out short val) & !_init)
             {
-                serChan_sub[7] = Convert.ToInt16(textBoxSerial3_val2.Text);
+                serChan_sub[7] = val;
             }
         }
 
         private void textBoxSerial3_val3_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (textBoxSerial3_val3.Text.Length > 0 & !_init)
+            if (short.TryParse(textBoxSerial3_val3.Text, out short val) & !_init)
             {
-                serChan_sub[8] = Convert.ToInt16(textBoxSerial3_val3.Text);
+                serChan_sub[8] = val;
             }
         }
 
@@ -756,25 +755,25 @@ namespace PelveNex
 
         private void btnSer3_val1_Click(object sender, RoutedEventArgs e)
         {
-            if (textBoxSerial3_val1.Text.Length > 0)
+            if (short.TryParse(textBoxSerial3_val1.Text, out short val))
             {
-                SerChan3ScaleSlider.Value = (int)Convert.ToInt16(textBoxSerial3_val1.Text);
+                SerChan3ScaleSlider.Value = val;
             }
         }
 
         private void btnSer3_val2_Click(object sender, RoutedEventArgs e)
         {
-            if (textBoxSerial3_val2.Text.Length > 0)
+            if (short.TryParse(textBoxSerial3_val2.Text, out short val))
             {
-                SerChan3ScaleSlider.Value = (int)Convert.ToInt16(textBoxSerial3_val2.Text);
+                SerChan3ScaleSlider.Value = val;
             }
         }
 
         private void btnSer3_val3_Click(object sender, RoutedEventArgs e)
         {
-            if (textBoxSerial3_val3.Text.Length > 0)
+            if (short.TryParse(textBoxSerial3_val3.Text, out short val))
             {
-                SerChan3ScaleSlider.Value = (int)Convert.ToInt16(textBoxSerial3_val3.Text);
+                SerChan3ScaleSlider.Value = val;
             }
         }
     }

@@ -115,12 +115,15 @@ namespace PelveNex.GMapCustomMarkers
 
 		private void setType()
 		{
-			// Only type 4 shows the extra ring; other values leave the ring as it was, so it is
-			// not hidden again when the type changes away from 4.
+			// Only type 4 shows the extra ring; any other type hides it again.
 			if (_type == 4)
 			{
 				ellipse.Visibility = System.Windows.Visibility.Visible;
 			}		 
+			else
+			{
+				ellipse.Visibility = System.Windows.Visibility.Collapsed;
+			}
 		}
 
 		private void CustomMarker_Loaded(object sender, RoutedEventArgs e)
